@@ -37,17 +37,13 @@ public class CannonBallController : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// These triggers only deactivate the ball; they skip the pool reset, so its velocity and
-    /// position stay until the pool hands it out again.
-    /// </summary>
     private void OnTriggerEnter2D(Collider2D collider)
     {
         if(collider.gameObject.CompareTag("Enemy"))
         {
             var explosion = Instantiate(explosionPrefab);
             explosion.transform.position = transform.position;
-            gameObject.SetActive(false);
+            ResetCannonBall();
         }
         else if(collider.gameObject.CompareTag("Wave"))
         {
@@ -55,7 +51,7 @@ public class CannonBallController : MonoBehaviour
             // The splash is raised 0.67 units so it sits on the wave surface rather than at the
             // ball's centre.
             splash.transform.position = new Vector2(transform.position.x, transform.position.y + 0.67f);
-            gameObject.SetActive(false);
+            ResetCannonBall();
         }
     }
 

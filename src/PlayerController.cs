@@ -97,8 +97,6 @@ public class PlayerController : MonoBehaviour
         // The DEAD check keeps a second enemy contact from starting death twice.
         if(collider.CompareTag("Enemy") && State != PlayerState.DEAD)
         {
-            // Setting DEAD already calls GameOver, and it is called again below, so its effects
-            // happen twice.
             State = PlayerState.DEAD;
             // Moving the sprite onto the Water layer draws the sinking boat among the waves.
             spriteRenderer.sortingLayerName = "Water";
@@ -106,7 +104,6 @@ public class PlayerController : MonoBehaviour
             animator.ResetTrigger("Idle");
             animator.ResetTrigger("Death");
             animator.SetTrigger("Death");
-            GameOver();
         }
     }
 
