@@ -9,7 +9,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5;
-        public int pixelWidth = 1280, pixelHeight = 720;
+        public int pixelWidth, pixelHeight;
 
         public static Camera main =>
             Engine.Active<Camera>().FirstOrDefault(camera => camera.CompareTag("MainCamera"));
@@ -54,7 +54,7 @@ namespace UnityEngine
     {
         public float pitch = 1;
 
-        public void Play() => Console.WriteLine($"[sound] {gameObject.name} plays (pitch {pitch:F2})");
+        public void Play() => Console.WriteLine($"[sound] {gameObject.name} plays");
         public void PlayDelayed(float delay) => Console.WriteLine($"[sound] {gameObject.name} plays in {delay:0.##} s");
         public void Stop() => Console.WriteLine($"[sound] {gameObject.name} stops");
     }
