@@ -242,11 +242,11 @@ public class TentacleController : MonoBehaviour
 
 	private IEnumerator Rise_Coroutine()
 	{		
-		State = TentacleState.Rising;
 		float cameraLeftSideAbscissa = Camera.main.transform.position.x - Camera.main.orthographicSize * Camera.main.aspect;
 		// The range mirrors the left edge around x = 0; for a camera at x 5 with half-width 8 it
 		// gives -3 to 3, not the view.
 		transform.position = new Vector2(Random.Range(cameraLeftSideAbscissa, -cameraLeftSideAbscissa), HIDDEN_POSITION_Y);
+		State = TentacleState.Rising;
 
 		Vector3 riseTarget = transform.position;
 		riseTarget.y = RISE_TARGET_Y;
