@@ -69,7 +69,7 @@ namespace UnityEngine
         public int layer;
         /// <summary>Stand-in only: an asset that the example makes; it never runs, its clones do.</summary>
         public bool prefab;
-        public readonly List<Component> components = new List<Component>();
+        internal readonly List<Component> components = new List<Component>();
 
         public GameObject(string name)
         {
@@ -139,7 +139,7 @@ namespace UnityEngine
         Transform _parent;
         float angle;
         public Vector3 localPosition;
-        public readonly List<Transform> children = new List<Transform>();
+        internal readonly List<Transform> children = new List<Transform>();
 
         /// <summary>Setting the parent keeps the local position and rotation.</summary>
         public Transform parent

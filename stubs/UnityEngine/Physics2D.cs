@@ -71,7 +71,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Vector2 point;
-        public Collider2D collider;
     }
 
     public static class Physics2D
@@ -97,7 +96,6 @@ namespace UnityEngine
                     {
                         distance = along;
                         hit.point = origin + direction * along;
-                        hit.collider = collider;
                     }
                 }
             }
@@ -118,7 +116,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider2D a = colliders[i], b = colliders[j];
-                    if (a.gameObject == b.gameObject || !a.gameObject.activeInHierarchy || !b.gameObject.activeInHierarchy
+                    if (!a.gameObject.activeInHierarchy || !b.gameObject.activeInHierarchy
                         || a.GetComponent<Rigidbody2D>() == null && b.GetComponent<Rigidbody2D>() == null || !Overlap(a.bounds, b.bounds))
                         continue;
                     touching.Add((a, b));
