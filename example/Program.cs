@@ -17,8 +17,7 @@ while ((line = Console.ReadLine()) != null)
     switch (words.FirstOrDefault())
     {
         case "wait":
-            for (var end = Time.time + Number(1, 0) - 0.001f; Time.time < end;)
-                Engine.Frame();
+            Scenes.Run(Number(1, 0));
             PrintScreen();
             break;
         case "mouse":

@@ -21,6 +21,13 @@ public static class Scenes
         SceneManager.Register("MainScreen", MainScreen);
     }
 
+    /// <summary>Plays the frames of that many seconds.</summary>
+    public static void Run(float seconds)
+    {
+        for (var end = Time.time + seconds - 0.001f; Time.time < end;)
+            Engine.Frame();
+    }
+
     /// <summary>Presses the button the screen shows: Start, or Restart on the game-over canvas.</summary>
     public static void Click()
     {

@@ -59,7 +59,7 @@ public class GameTests
         RunUntil(() => !ball.gameObject.activeSelf, 0.5f);
         Assert.Contains(Engine.objects, o => o.name == "Splash" && o.activeInHierarchy);
 
-        Run(0.3f);
+        Scenes.Run(0.3f);
         output.GetStringBuilder().Clear();
         Aim(cannon.transform.position + new Vector3(3, 3, 0));
         Input.Set("Fire1", 1);
@@ -68,7 +68,7 @@ public class GameTests
         Assert.Equal(cannon.cannonHole.position.y, ball.transform.position.y, 0.05f);
         Engine.Frame();
         Assert.Equal(45, Angle(ball.body.velocity), 1.5f);
-        Run(0.96f);
+        Scenes.Run(0.96f);
         Assert.Equal(4, Count("[sound] cannonShot plays"));
         Assert.Equal(4, Count("[sound] cannonExplosion"));
     }
@@ -83,7 +83,7 @@ public class GameTests
         Assert.Contains(Engine.objects, o => o.name == "Splash" && o.activeInHierarchy);
         Assert.Contains(Engine.objects, o => o.name == "Explosion" && o.activeInHierarchy);
         Assert.True(lost.gameObject.activeSelf);
-        Run(1.1f);
+        Scenes.Run(1.1f);
         foreach (var ball in new[] { splashed, exploded, lost })
         {
             Assert.False(ball.gameObject.activeSelf);
@@ -97,7 +97,7 @@ public class GameTests
         Load();
         var boat = PlayerController.instance.transform;
         Input.Set("Horizontal", 1);
-        Run(1);
+        Scenes.Run(1);
         Assert.Equal(3, boat.position.x, 0.05f);
         Assert.Equal(Surface(boat.position.x) + 0.3f, boat.position.y, 0.01f);
     }
@@ -111,11 +111,11 @@ public class GameTests
         Input.Set("Jump", 1);
         Engine.Frame();
         Input.Set("Jump", 0);
-        Run(0.3f);
+        Scenes.Run(0.3f);
         Assert.True(player.transform.position.y > start + 0.5f);
         RunUntil(() => player.floater.enableFloating, 2);
         Assert.Equal(0, player.body.gravityScale);
-        Run(0.1f);
+        Scenes.Run(0.1f);
         Assert.Equal(Surface(player.transform.position.x) + 0.3f, player.transform.position.y, 0.01f);
     }
 
@@ -132,7 +132,7 @@ public class GameTests
         Assert.Equal("Death", player.animator.trigger);
         Assert.Equal("Water", player.spriteRenderer.sortingLayerName);
         Input.Set("Fire1", 1);
-        Run(0.5f);
+        Scenes.Run(0.5f);
         Assert.Equal(0, Count("cannonShot"));
     }
 
@@ -160,7 +160,7 @@ public class GameTests
         Load();
         var waves = Scenes.waves.waves.Select(w => w.transform).ToArray();
         var before = waves.Select(w => w.position.x).ToArray();
-        Run(1);
+        Scenes.Run(1);
         for (int i = 0; i < waves.Length; i++)
             Assert.Equal(before[i] - 1, waves[i].position.x, 0.01f);
         RunUntil(() => waves[0].position.x > waves[3].position.x, 16);
@@ -172,7 +172,7 @@ public class GameTests
     {
         Load();
         Quiet(Scenes.tentacle, Scenes.monster);
-        Run(4.9f);
+        Scenes.Run(4.9f);
         Assert.Empty(Engine.Active<SharkController>());
         RunUntil(() => Engine.Active<SharkController>().Count == 1, 0.2f);
         var shark = Engine.Active<SharkController>()[0];
@@ -190,12 +190,12 @@ public class GameTests
 
         var top = shark.transform.position.y;
         Throw(shark.transform.position);
-        Run(0.5f);
+        Scenes.Run(0.5f);
         Assert.True(shark.transform.position.y < top - 0.5f);
         RunUntil(() => !Engine.objects.Contains(shark.gameObject), 3);
 
         var leaving = UnityEngine.Object.Instantiate(Scenes.enemies.sharkPrefab, new Vector2(-15.9f, 0), Quaternion.identity);
-        Run(0.2f);
+        Scenes.Run(0.2f);
         Assert.DoesNotContain(leaving, Engine.objects);
     }
 
@@ -205,7 +205,7 @@ public class GameTests
         Load();
         Quiet(Scenes.enemies, Scenes.monster);
         var tentacle = Scenes.tentacle;
-        Run(5.9f);
+        Scenes.Run(5.9f);
         Assert.Equal(Hidden, tentacle.State);
         RunUntil(() => tentacle.State == Rising, 0.2f);
         Assert.Contains("[sound] tentacleAppear plays", Heard);
@@ -219,12 +219,12 @@ public class GameTests
         RunUntil(() => tentacle.State == Hit, 2);
         RunUntil(() => tentacle.State == Normal, 3);
 
-        Run(0.1f);
+        Scenes.Run(0.1f);
         tentacle.transform.position = new Vector2(12, 0);
         Engine.Frame();
         Assert.Equal(Hidden, tentacle.State);
         Assert.Equal(-7.3f, tentacle.transform.position.y, 0.01f);
-        Run(5);
+        Scenes.Run(5);
         Assert.Equal(Hidden, tentacle.State);
     }
 
@@ -234,7 +234,7 @@ public class GameTests
         Load();
         Quiet(Scenes.enemies, Scenes.tentacle);
         var monster = Scenes.monster.transform;
-        Run(9.9f);
+        Scenes.Run(9.9f);
         Assert.Equal(-11.1f, monster.position.y, 0.01f);
         RunUntil(() => Heard.Contains("[sound] gojiAppear plays"), 0.2f);
         RunUntil(() => monster.position.y > -1.1f, 3);
@@ -254,7 +254,7 @@ public class GameTests
         for (int round = 0; round < 2; round++)
         {
             RunUntil(() => monster.position.y > -1.1f, 4);
-            Run(0.1f);
+            Scenes.Run(0.1f);
             Throw(monster.position + new Vector3(1, 0.5f, 0));
             Throw(monster.position + new Vector3(1, 0.5f, 0));
             Assert.True(monster.position.y > -1.2f);
@@ -301,12 +301,6 @@ public class GameTests
     {
         foreach (var script in scripts)
             script.enabled = false;
-    }
-
-    static void Run(float seconds)
-    {
-        for (var end = Time.time + seconds - 0.001f; Time.time < end;)
-            Engine.Frame();
     }
 
     static void RunUntil(Func<bool> done, float seconds)
