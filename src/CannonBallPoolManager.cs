@@ -15,11 +15,12 @@ public class CannonBallPoolManager : MonoBehaviour
 
     /// <summary>
     /// Hands out balls round-robin, whether or not they are still in flight; with 5 balls the sixth
-    /// shot reuses the first.
+    /// shot reuses the first, reset first so it keeps none of its last flight's motion.
     /// </summary>
     public CannonBallController GetCannonBall()
     {
         CannonBallController cannonBall = cannonBalls[poolIndex];
+        ResetCannonBall(cannonBall);
         cannonBall.spawnTime = Time.time;
         cannonBall.gameObject.SetActive(true);
         poolIndex = (poolIndex + 1) % cannonBalls.Length;

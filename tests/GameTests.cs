@@ -68,7 +68,11 @@ public class GameTests
         Assert.Equal(cannon.cannonHole.position.y, ball.transform.position.y, 0.05f);
         Engine.Frame();
         Assert.Equal(45, Angle(ball.body.velocity), 1.5f);
-        Scenes.Run(0.96f);
+        Aim(cannon.transform.position + new Vector3(-3, 3, 0));
+        RunUntil(() => Count("[sound] cannonShot plays") == 2, 0.3f);
+        Engine.Frame();
+        Assert.Equal(135, Angle(ball.body.velocity), 1.5f);
+        Scenes.Run(0.68f);
         Assert.Equal(4, Count("[sound] cannonShot plays"));
         Assert.Equal(4, Count("[sound] cannonExplosion"));
     }
