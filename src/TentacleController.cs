@@ -154,13 +154,18 @@ public class TentacleController : MonoBehaviour
 		// appearance timer restarts.
 		if (transform.position.x < cameraLeftSideAbscissa - 2 || transform.position.x > cameraRightSideAbscissa + 2)
 		{
+			StopCoroutine("Rise_Coroutine");
+			StopCoroutine("Hide_Coroutine");
+			StopCoroutine("Recover_Coroutine");
 			State = TentacleState.Hidden;
 		}
 	}
 
 	private void Recover()
 	{
-		StartCoroutine(Recover_Coroutine());
+		// Stopped by name first, as the step calls this until Normal, so one recovery runs at a time.
+		StopCoroutine("Recover_Coroutine");
+		StartCoroutine("Recover_Coroutine");
 	}
 
 	private IEnumerator Recover_Coroutine()
@@ -185,6 +190,9 @@ public class TentacleController : MonoBehaviour
 			// Hits during Hiding or Hit are ignored, so one sinking cycle runs at a time.
 			if (State == TentacleState.Normal || State == TentacleState.Rising)
 			{
+				// A hit while rising ends the rise at once and sinks from Normal, as any other hit.
+				StopCoroutine("Rise_Coroutine");
+				State = TentacleState.Normal;
 				Hide();
 				TintHit();
 			}
@@ -193,7 +201,7 @@ public class TentacleController : MonoBehaviour
 
 	private void Hide()
 	{
-		StartCoroutine(Hide_Coroutine());
+		StartCoroutine("Hide_Coroutine");
 	}
 
 	private void TintHit()
@@ -237,7 +245,7 @@ public class TentacleController : MonoBehaviour
 	
 	private void Rise()
 	{
-		StartCoroutine(Rise_Coroutine());
+		StartCoroutine("Rise_Coroutine");
 	}
 
 	private IEnumerator Rise_Coroutine()

@@ -222,6 +222,10 @@ public class GameTests
         Assert.Equal(Hiding, tentacle.State);
         RunUntil(() => tentacle.State == Hit, 2);
         RunUntil(() => tentacle.State == Normal, 3);
+        Throw(tentacle.transform.position + new Vector3(0, 1, 0));
+        Engine.Frame();
+        Assert.Equal(Hiding, tentacle.State);
+        RunUntil(() => tentacle.State == Normal, 5);
 
         Scenes.Run(0.1f);
         tentacle.transform.position = new Vector2(12, 0);
@@ -230,6 +234,15 @@ public class GameTests
         Assert.Equal(-7.3f, tentacle.transform.position.y, 0.01f);
         Scenes.Run(5);
         Assert.Equal(Hidden, tentacle.State);
+
+        // Hit while still rising, it sinks, comes back and moves on toward the boat.
+        RunUntil(() => tentacle.transform.position.y > -3.5f, 2);
+        Throw(tentacle.transform.position + new Vector3(0, 1, 0));
+        RunUntil(() => tentacle.State != Hiding, 2);
+        Assert.Equal(Hit, tentacle.State);
+        RunUntil(() => tentacle.State == Normal, 3);
+        towardBoat = Mathf.Sign(PlayerController.instance.transform.position.x - tentacle.transform.position.x);
+        Assert.Equal(towardBoat, tentacle.floater.autoMoveSpeed);
     }
 
     [Fact]
