@@ -186,6 +186,11 @@ public class GojiController : MonoBehaviour
 
     private void Hide()
     {
+        // A last hit while rising stops the rise, and a fireball still charging is removed, as it
+        // would never be fired.
+        StopCoroutine("Rise_Coroutine");
+        if(State == GojiState.ChargingUp)
+            Destroy(currentFireBall);
         StartCoroutine(Hide_Coroutine());
     }
 
@@ -209,7 +214,7 @@ public class GojiController : MonoBehaviour
 
     private void Rise()
     {
-        StartCoroutine(Rise_Coroutine());
+        StartCoroutine("Rise_Coroutine");
     }
         
     private IEnumerator Rise_Coroutine()

@@ -268,13 +268,15 @@ public class GameTests
         Assert.Equal(Angle(boat - fireBall.transform.position), Angle(body.velocity), 2f);
 
         Scenes.monster.SPAWN_PERIOD = 1;
+        // The second round's hits land while the monster still rises.
         for (int round = 0; round < 2; round++)
         {
-            RunUntil(() => monster.position.y > -1.1f, 4);
+            RunUntil(() => monster.position.y > (round == 0 ? -1.1f : -4), 4);
             Scenes.Run(0.1f);
+            var risen = monster.position.y;
             Throw(monster.position + new Vector3(1, 0.5f, 0));
             Throw(monster.position + new Vector3(1, 0.5f, 0));
-            Assert.True(monster.position.y > -1.2f);
+            Assert.True(monster.position.y >= risen);
             Throw(monster.position + new Vector3(1, 0.5f, 0));
             RunUntil(() => monster.position.y < -10, 5);
         }
