@@ -24,8 +24,8 @@ public class FireBallController : MonoBehaviour
         // scene.
         if(collider.gameObject.CompareTag("Wave"))
         {
-            var explosion = Instantiate(splash);
-            explosion.transform.position = transform.position;
+            var splashInstance = Instantiate(splash);
+            splashInstance.transform.position = transform.position;
 
             gameObject.SetActive(false);
             AudioManager.Instance.PlaySplash();

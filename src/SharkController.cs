@@ -86,19 +86,19 @@ public class SharkController : MonoBehaviour
     // Update is called once per frame
     void Update()
     {   
-        var currentDistanceToP = Mathf.Abs(transform.position.x - GameManager.Instance.player.transform.position.x);
-        var distanceFromA = Mathf.Abs(transform.position.x - attackPosition);
+        var currentDistanceToPlayer = Mathf.Abs(transform.position.x - GameManager.Instance.player.transform.position.x);
+        var distanceFromAttackPosition = Mathf.Abs(transform.position.x - attackPosition);
 
         switch (State)
         {
             case SharkState.SWIMMING:
                 // After an attack, diving is measured from the attack point, so the shark stays
                 // under as it moves away.
-                Dive(hasAttacked ? distanceFromA : currentDistanceToP);
+                Dive(hasAttacked ? distanceFromAttackPosition : currentDistanceToPlayer);
 
                 // Each shark attacks at most once, at the player's x position when it came in
                 // range.
-                if (currentDistanceToP < attackTriggerDistance && !hasAttacked)
+                if (currentDistanceToPlayer < attackTriggerDistance && !hasAttacked)
                 {
                     attackPosition = GameManager.Instance.player.transform.position.x;
                     hasAttacked = true;
@@ -107,9 +107,9 @@ public class SharkController : MonoBehaviour
                 break;
 
             case SharkState.ATTACKING:                    
-                Attack(distanceFromA);
+                Attack(distanceFromAttackPosition);
 
-                if(distanceFromA > attackTriggerDistance)
+                if(distanceFromAttackPosition > attackTriggerDistance)
                 {
                     State = SharkState.SWIMMING;
                 }
