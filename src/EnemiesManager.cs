@@ -19,7 +19,7 @@ public class EnemiesManager : MonoBehaviour
         if(Time.time - lastSharkSpawnTime > sharkSpawnInterval)
         {
             lastSharkSpawnTime = Time.time;
-            GameObject shark = Instantiate(sharkPrefab, Vector2.right * 16, Quaternion.identity);
+            Instantiate(sharkPrefab, Vector2.right * 16, Quaternion.identity);
 
         }
     }
